@@ -1,0 +1,79 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Holds the item slots and the icon textures. Textures is indexed by MoreGameInfor.Index.
+/// </summary>
+public class MoreGame : MonoBehaviour {
+
+	public static MoreGame Instance;
+
+	public MoreGameItem[] Moregames;
+    public Texture2D[] Textures;
+	
+	public bool IsDone;
+	
+	void Awake()
+	{
+
+		Instance = this;
+		// Assumes at least two slots in Moregames. Both start hidden with their labels off.
+		for (int i = 0; i < 2;i++)
+		{
+			Moregames[i].enabled = false;
+			Moregames[i].transform.GetChild(0).GetComponent<Text>().enabled = false;
+		}
+	}
+	
+
+	public void LoadMoreGame(List<MoreGameInfor> moreGames)
+	{        
+        // Sized to the list so that Textures[i] lines up with the item whose Index is i.
+        Textures = new Texture2D[moreGames.Count];
+		for (int i = 0; i < moreGames.Count; i++)
+		{
+            StartCoroutine(LoadImage(moreGames[i].GameIcon, moreGames[i].ResourceName, i));
+        }
+
+	}
+
+    IEnumerator LoadImage(string link, string moreName, int index)
+	{
+        WWW client = new WWW(link);
+        yield return client;
+        // On a download error it falls back to the saved or bundled copy and rewrites that copy to
+        // persistent storage.
+        if (client.error == null)
+        {
+            Textures[index] = client.texture;
+            FileController.SaveImageToResources(moreName, client.texture);
+        }
+        else
+        {
+            Textures[index] = FileController.ReadImageFromReources(moreName);
+            FileController.SaveImageToResources(moreName, Textures[index]);
+
+        }
+    }
+
+	public static void HideMoreGame()
+	{
+		if (Instance != null)
+		{
+			for (int i = 0; i < Instance.Moregames.Length; i++)
+				Instance.Moregames[i].enabled = false;
+		}
+	}
+}
+[System.Serializable]
+public class MoreGameInfor
+{
+    public string GameName;
+	public int Index;
+    public string GameLink;
+    public string GameIcon;
+    public string ResourceName;
+
+}
