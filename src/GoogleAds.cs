@@ -33,6 +33,11 @@ public class GoogleAds : MonoBehaviour {
     {
         RequestBanner();
         RequestInterstitial();
+        if (isVideoAds)
+        {
+            rewardBasedVideo = RewardBasedVideoAd.Instance;
+            RequestRewardBasedVideo();
+        }
     }
      public void RequestBanner()
     {
@@ -181,7 +186,7 @@ public class GoogleAds : MonoBehaviour {
     void OnFullClosed(object sender, System.EventArgs e)
     {
         Debug.Log("Admob full closed");
-        GaLog("Admob full", "FailedToLoad");
+        GaLog("Admob full", "Close");
         RequestInterstitial();
     }
 

@@ -190,7 +190,7 @@ public class ManagerController : MonoBehaviour {
 		Blocks[row, coll] = block;
 	}
 	public void RepairStone() {
-		for (int i = 0; i < RockPos.Count; i++)
+		for (int i = 0; i < RocksProtect.Count; i++)
 		{
 			RocksProtect[i].gameObject.SetActive(true);
 		}
@@ -353,7 +353,7 @@ public class ManagerController : MonoBehaviour {
 			PlayerPrefs.SetInt("Save", 1);
 			PlayerPrefs.SetInt("CurrentLift", Player1.Life);
 			PlayerPrefs.SetInt("CurrentLevel", Player1.Level);
-			PlayerPrefs.SetInt("HasGun", 1);
+			PlayerPrefs.SetInt("HasGun", Player1.HasGun ? 1 : 0);
 			GameState = 1;
 			StartCoroutine(GameBoard.Show());
 		}

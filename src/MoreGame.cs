@@ -14,6 +14,8 @@ public class MoreGame : MonoBehaviour {
     public Texture2D[] Textures;
 	
 	public bool IsDone;
+	List<MoreGameInfor> _infors;
+	int _loaded;
 	
 	void Awake()
 	{
@@ -30,6 +32,7 @@ public class MoreGame : MonoBehaviour {
 
 	public void LoadMoreGame(List<MoreGameInfor> moreGames)
 	{        
+        _infors = moreGames;
         // Sized to the list so that Textures[i] lines up with the item whose Index is i.
         Textures = new Texture2D[moreGames.Count];
 		for (int i = 0; i < moreGames.Count; i++)
@@ -56,7 +59,23 @@ public class MoreGame : MonoBehaviour {
             FileController.SaveImageToResources(moreName, Textures[index]);
 
         }
+        if (++_loaded == Textures.Length)
+            ShowMoreGame();
     }
+
+	/// <summary>
+	/// Once every icon has loaded or fallen back, each slot shows the game of the same index.
+	/// </summary>
+	void ShowMoreGame()
+	{
+		IsDone = true;
+		for (int i = 0; i < Moregames.Length && i < _infors.Count; i++)
+		{
+			Moregames[i].Init(_infors[i]);
+			Moregames[i].enabled = true;
+			Moregames[i].PlayerAnimation();
+		}
+	}
 
 	public static void HideMoreGame()
 	{

@@ -122,11 +122,11 @@ public class Player : MonoBehaviour {
 					break;
 				case 1:	
 					SoundController.Intance.PlayerSoundEffect((int)Generate.Upgrade);
-					// Level tops out at 4; reaching it allows two bullets in flight.
+					// Level tops out at 4; from level 3 on, two bullets may be in flight.
 					if (Level < 4)
 					{
 						Level += 1;
-						if (Level == 4)
+						if (Level >= 3)
 						{
 							MaxNumBullet = 2;
 							NumBullet = 2;
@@ -212,7 +212,7 @@ public class Player : MonoBehaviour {
 	
 	public void Fire()
 	{
-		if (!CanAttack && ManagerController.Instance.GameState < 0)
+		if (!CanAttack || ManagerController.Instance.GameState < 0)
 			return;		
 		holdTime = 0;
 		if (NumBullet > 0)
@@ -589,6 +589,7 @@ public class Player : MonoBehaviour {
 		// A new pickup restarts the wall cycle: 15 seconds solid, then blinking.
 		_count = 0;
 		CancelInvoke("UnableRock");
+		CancelInvoke("BlinkRock");
 		foreach (var rock in ManagerController.Instance.RocksProtect)
 		{
 			rock.gameObject.SetActive(true);

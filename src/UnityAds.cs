@@ -16,6 +16,7 @@ public class UnityAds : MonoBehaviour
 	void Awake()
 	{
 		Instance = this;
+		gameId = ManagerAds.Instance.AdsInfor.unityAdsID;
 	}
 	void Start()
 	{
@@ -60,11 +61,8 @@ public class UnityAds : MonoBehaviour
                 Debug.Log("Video completed. User rewarded  credits.");
 				OnComplete();
                 break;
-            // Skipping also fires OnWatchComplete, so the listener cannot tell a skip from a
-            // finish.
             case ShowResult.Skipped:
                 Debug.LogWarning("Video was skipped.");
-				OnComplete();
 				break;
             case ShowResult.Failed:
 				loadFailed = true;
