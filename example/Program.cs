@@ -228,8 +228,9 @@ public static class Program {
 		var data = new Dictionary<string, object> { ["from"] = "host" };
 		switch (a[0]) {
 			case "hold":
+				float seconds = Number(2);
 				Input.Held.Add(Keys[a[1]]);
-				Engine.Run(Number(2));
+				Engine.Run(seconds);
 				Input.Held.Clear();
 				break;
 			case "wait":

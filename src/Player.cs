@@ -679,6 +679,7 @@ public class Player : MonoBehaviour {
 		{
 			// Brings Life back from 0 to 1 before the respawn.
 			Life++;
+			ManagerController.Instance.LifeView.text = Life.ToString();
 			RespawnPlayer();
 			HideUnityVideoAdsPopup();
 		}

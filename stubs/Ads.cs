@@ -13,9 +13,7 @@ namespace GoogleMobileAds.Api {
 			public AdRequest Build() => new AdRequest();
 		}
 	}
-	public class AdFailedToLoadEventArgs : EventArgs {
-		public string Message;
-	}
+	public class AdFailedToLoadEventArgs : EventArgs { }
 
 	/// <summary>LoadAd raises OnAdLoaded; showing a full-screen ad raises OnAdOpening, then OnAdClosed.</summary>
 	public class Ad {

@@ -95,7 +95,7 @@ public class LifeTests : GameTest {
 		Run("click video");
 		Assert.Equal(0, Tank.Life);
 		Run("click video", "wait 1.5");
-		Assert.Equal(1, Tank.Life);
+		Assert.Equal((1, "1"), (Tank.Life, Game.LifeView.text));
 		Assert.False(Tank.PopupUnityVideoAds.activeSelf);
 		Assert.True(Tank.gameObject.activeSelf);
 		Assert.Equal(0, Game.GameState);
