@@ -65,6 +65,11 @@ public abstract class GameTest : IDisposable {
 		return shell;
 	}
 
+	protected void HitByEnemyShell() {
+		Shell("EnemyBullet", Tank.transform.position + new Vector3(0, .36f, 0), Vector2.down * 3);
+		Run("wait 0.2");
+	}
+
 	/// <summary>
 	/// Puts the gift of this type on the tank.
 	/// </summary>

@@ -48,11 +48,6 @@ public class GiftTests : GameTest {
 }
 
 public class LifeTests : GameTest {
-	void HitByEnemyShell() {
-		Shell("EnemyBullet", Tank.transform.position + new Vector3(0, .36f, 0), Vector2.down * 3);
-		Run("wait 0.2");
-	}
-
 	[Fact]
 	public void EnemyShellCostsALifeAndTheTankComesBack() {
 		Start();
@@ -111,8 +106,8 @@ public class BoardTests : GameTest {
 		Run("click fire", "wait 0.3");
 		Tank.IsProtecting = false;
 		Tank.Life = 1;
-		Shell("EnemyBullet", Tank.transform.position + new Vector3(0, .36f, 0), Vector2.down * 3);
-		Run("wait 0.2", "click cancel");
+		HitByEnemyShell();
+		Run("click cancel");
 		Assert.Equal(2, Game.GameState);
 		Assert.True(Game.GameOverAni.activeSelf);
 		string screen = Run("wait 1.6", "screen");
