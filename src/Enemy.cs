@@ -16,7 +16,7 @@ public class Enemy : MonoBehaviour {
 	bool _busy;
 	Bullet _bullet;
 
-	// Indexed by Direct, as Player._directScale is.
+	// Indexed by Direct; the angles are those of Player._directScale, which lists right before left.
 	static readonly Vector2[] Steps = { Vector2.up, Vector2.down, Vector2.left, Vector2.right };
 	static readonly float[] Angles = { 0, 180, 90, -90 };
 
