@@ -95,6 +95,4 @@ public class EnemyTests : GameTest {
 		var saved = new[] { "Save", "CurrentLift", "CurrentLevel", "HasGun" }.Select(PlayerPrefs.GetInt);
 		Assert.Equal(new[] { 1, 3, 1, 0 }, saved);
 	}
-
-	internal static string[] Playing() => SoundController.Intance.AudioSources.Where(a => a.isPlaying).Select(a => a.clip.name).ToArray();
 }

@@ -42,6 +42,7 @@ public abstract class GameTest : IDisposable {
 	protected static Player Tank => Game.Player1;
 	protected static EnemyManager Enemies => EnemyManager.Instance;
 	protected static int Count(string tag) => UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.tag == tag);
+	protected static string[] Playing() => SoundController.Intance.AudioSources.Where(a => a.isPlaying).Select(a => a.clip.name).ToArray();
 
 	/// <summary>
 	/// Freezes the enemies once their steps are done and parks the first one right ahead of the

@@ -48,9 +48,9 @@ public class MenuTests : GameTest {
 	public void ShotsSoundUnlessSoundIsOff() {
 		Start();
 		Run("wait 2.6", "click fire");
-		Assert.Contains("Shoot", EnemyTests.Playing());
+		Assert.Contains("Shoot", Playing());
 		Run("wait 1", "click pause", "click sound", "click pause", "click fire");
-		Assert.DoesNotContain("Shoot", EnemyTests.Playing());
+		Assert.DoesNotContain("Shoot", Playing());
 	}
 
 	[Fact]

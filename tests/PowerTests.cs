@@ -12,7 +12,7 @@ public class GiftTests : GameTest {
 		EnemyAhead();
 		Run("click fire", "wait 0.3");
 		Assert.True(Game.GiftPrefab.activeSelf);
-		Assert.Contains("Gift", EnemyTests.Playing());
+		Assert.Contains("Gift", Playing());
 		Game.GiftPrefab.GetComponent<Gift>().SetType(0);
 		Game.GiftPrefab.transform.position = Tank.transform.position;
 		Run("wait 0.04");
