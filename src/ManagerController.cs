@@ -177,7 +177,6 @@ public class ManagerController : MonoBehaviour {
 
 		Block block = ((GameObject) ObjectPoolExtensions.Spawn(BlockPrefab)).GetComponent<Block>();
 		Transform transform = block.transform;
-		base.transform.position = _pos - Margin;
 		transform.position = _pos - Margin;
 		// Picks one of the four brick ids, so arr must hold at least four entries.
 		block.Init(arr[UnityEngine.Random.Range(0, 4)], row, coll, "Brick");

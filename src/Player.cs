@@ -194,15 +194,14 @@ public class Player : MonoBehaviour {
 	{
 		holdTime += Time.deltaTime;
 		
-		// Holding fire for 2 seconds shoots on its own; during a step the shot waits for
+		// Holding fire for 2 seconds fires as the button does; during a step the shot waits for
 		// MoveComplete.
 		if (holdTime >= 2)
 		{
 			holdTime = 0;
 			if (_canMove)
 			{
-				_attack = true;
-				Attack();
+				Fire();
 			}else {
 				_attack = true;
 			}
@@ -651,8 +650,7 @@ public class Player : MonoBehaviour {
 	public void HideUnityVideoAdsPopup()
 	{
 		var popupContent = PopupUnityVideoAds.transform.GetChild(0);
-		popupContent.transform.localScale = Vector3.zero;
-		popupContent.DOScale(Vector3.one, 0.3f).SetUpdate(true);
+		popupContent.DOScale(Vector3.zero, 0.3f).SetUpdate(true);
 		var group = PopupUnityVideoAds.GetComponent<CanvasGroup>();
 		group.DOFade(0, 0.3f).SetUpdate(true).OnComplete(() => {
 			PopupUnityVideoAds.SetActive(false);
