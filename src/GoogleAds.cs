@@ -90,7 +90,8 @@ public class GoogleAds : MonoBehaviour {
     {
         Debug.Log("Admob banner leaving application");
         GaLog("Admob banner", "LeavingApplication");
-        OnBannerClick();
+        if (OnBannerClick != null)
+            OnBannerClick();
     }
     void BannerFailedToLoad(object sender, AdFailedToLoadEventArgs e)
     {
@@ -178,7 +179,8 @@ public class GoogleAds : MonoBehaviour {
         Debug.Log("Admob full leaving application");
         GaLog("Admob full", "LeavingApplication");
 
-        OnFullClick();
+        if (OnFullClick != null)
+            OnFullClick();
     }
     /// <summary>
     /// Requesting on close preloads the next interstitial.

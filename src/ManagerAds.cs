@@ -137,7 +137,8 @@ public class ManagerAds : MonoBehaviour {
 			print("API load thanh cong!");
 			try
 			{
-				StartCoroutine(LoadXML(www.text));
+				// Run here, not as a coroutine, so that a parse error reaches the catch.
+				LoadXML(www.text).MoveNext();
 			}
 			catch (System.Exception)
 			{
@@ -246,6 +247,8 @@ public class ManagerAds : MonoBehaviour {
 		this.AppInfor = FileController.ReadFile<AppInfor>(AppInforKey);
 		this.AdsInfor = FileController.ReadFile<AdsInfor>(AdsInforKey);
 		Mores = FileController.ReadFile<List<MoreGameInfor>>(MoreGameKey);
+		// A fetch that turned more games off saved no list.
+		UseMoreGame = Mores != null && Mores.Count >= 2;
 		if (Application.isPlaying)
 		{
 			if (AdsInfor.unityAdsID != string.Empty)
@@ -327,7 +330,10 @@ public class ManagerAds : MonoBehaviour {
 	}
 	public void HideBanner()
 	{
-		GoogleAds.Instance.HideBanner();
+		if (GoogleAds.Instance != null)
+		{
+			GoogleAds.Instance.HideBanner();
+		}
 	}
 	public void ShowFull()
 	{
@@ -336,8 +342,9 @@ public class ManagerAds : MonoBehaviour {
 		{
 			return;
 		}
-		// If the interstitial is not ready, nothing happens and no new request is made here.
-		if (GoogleAds.Instance.IsFullReady())
+		// If the ads are not set up or the interstitial is not ready, nothing happens and no new
+		// request is made here.
+		if (GoogleAds.Instance != null && GoogleAds.Instance.IsFullReady())
 		{
 			GoogleAds.Instance.ShowFull();
 		}

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -33,11 +34,11 @@ public class MoreGame : MonoBehaviour {
 	public void LoadMoreGame(List<MoreGameInfor> moreGames)
 	{        
         _infors = moreGames;
-        // Sized to the list so that Textures[i] lines up with the item whose Index is i.
-        Textures = new Texture2D[moreGames.Count];
+        // Sized past the highest Index, so that Textures[Index] holds the icon of that item.
+        Textures = new Texture2D[moreGames.Max(m => m.Index) + 1];
 		for (int i = 0; i < moreGames.Count; i++)
 		{
-            StartCoroutine(LoadImage(moreGames[i].GameIcon, moreGames[i].ResourceName, i));
+            StartCoroutine(LoadImage(moreGames[i].GameIcon, moreGames[i].ResourceName, moreGames[i].Index));
         }
 
 	}
@@ -59,7 +60,7 @@ public class MoreGame : MonoBehaviour {
             FileController.SaveImageToResources(moreName, Textures[index]);
 
         }
-        if (++_loaded == Textures.Length)
+        if (++_loaded == _infors.Count)
             ShowMoreGame();
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -51,6 +52,10 @@ public class AdsTests : GameTest {
 		Assert.Equal(2, log.Split("InterstitialAd loaded bundled-popup").Length - 1);
 		Assert.True(GoogleAds.Instance.IsFullReady());
 		Assert.Contains("BannerView shown bundled-banner", Run("click menu"));
+		Start();
+		GoogleAds.Instance = null;
+		Run("wait 2.6", "click pause");
+		Assert.True(Game.Control.activeSelf && Game.isPause);
 	}
 
 	[Fact]
@@ -75,11 +80,20 @@ public class AdsTests : GameTest {
 		Assert.Contains("OpenURL https://example.com/server/one", Run("click more 0"));
 		Run("click hidemore");
 		Assert.DoesNotContain(MoreGame.Instance.Moregames, item => item.enabled);
+		var saved = FileController.ReadFile<List<MoreGameInfor>>("MoreGame");
+		saved.Reverse();
+		FileController.CreateFile("MoreGame", saved);
+		Start(withServer: true);
+		Run("wait 0.1");
+		Assert.Equal(File.ReadAllBytes(Path.Combine(Folder, "moreGameImage1.png")), MoreGame.Instance.Moregames[0].sprite.texture.EncodeToPNG());
 		Folder = Directory.CreateTempSubdirectory().FullName;
 		Start();
 		Run("wait 0.1");
 		Assert.Equal(32, MoreGame.Instance.Textures[0].width);
 		Assert.True(MoreGame.Instance.Moregames[0].enabled);
+		FileController.CreateFile<List<MoreGameInfor>>("MoreGame", null);
+		Start();
+		Assert.True(MoreGame.Instance == null && ManagerAds.Instance.GetComponent<GoogleAds>());
 	}
 
 	[Fact]
